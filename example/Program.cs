@@ -12,17 +12,15 @@ using Weltetor.Wildcat.Utils.Stubs;
 
 namespace Weltetor.Wildcat.Utils.Example
 {
-    // dotnet run --project example -- X Y PHONE MESSAGE
     public static class Program
     {
-        private const string AccountSid = "AC00000000000000000000000000000001";
-        private const string Token = "example-token";
+        private const string AccountSid = "AC1";
+        private const string Token = "token";
 
         public static async Task Main(string[] args)
         {
             Point[] square = { new Point(0, 0), new Point(10, 0), new Point(10, 10), new Point(0, 10) };
-            var point = new Point(int.Parse(args[0]), int.Parse(args[1]));
-            Console.WriteLine(GeoLocationService.IsPointInsideRegion(square, point));
+            Console.WriteLine(GeoLocationService.IsPointInsideRegion(square, new Point(int.Parse(args[0]), int.Parse(args[1]))));
 
             var smsOptions = Options.Create(new SmsOptions
             {
@@ -30,7 +28,7 @@ namespace Weltetor.Wildcat.Utils.Example
                 {
                     AccountSid = AccountSid,
                     Token = Token,
-                    MessagingServiceSid = "MG00000000000000000000000000000001",
+                    MessagingServiceSid = "MG1",
                     IsEnabled = true
                 }
             });
