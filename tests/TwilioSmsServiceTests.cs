@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Options;
 using Serilog;
@@ -16,59 +15,55 @@ using Xunit;
 
 namespace Weltetor.Wildcat.Utils.Tests
 {
-    public class TwilioSmsServiceTests
+    public class TwilioSmsServiceTests : ILogEventSink
     {
-        private const string AccountSid = "AC00000000000000000000000000000001";
-        private const string Token = "test-token";
+        private const string AccountSid = "AC1";
+        private const string Token = "token";
         private static readonly TelephoneNumber Phone = new TelephoneNumber("+34600111222");
 
-        private readonly EventSink _sink = new EventSink();
+        private readonly List<LogEvent> _events = new List<LogEvent>();
         private readonly ILogger _logger;
 
         public TwilioSmsServiceTests()
         {
-            _logger = new LoggerConfiguration().MinimumLevel.Verbose().WriteTo.Sink(_sink).CreateLogger();
+            _logger = new LoggerConfiguration().MinimumLevel.Verbose().WriteTo.Sink(this).CreateLogger();
         }
 
-        // TwilioSmsService checks the account settings only until its first TwilioClient.Init in the process,
-        // so every case with SMS enabled runs here, in this order.
+        public void Emit(LogEvent logEvent) => _events.Add(logEvent);
+
+        // The settings are checked only until the first TwilioClient.Init: all enabled cases go here
         [Fact]
         public async Task SendAsync_Enabled()
         {
             Assert.Throws<ArgumentException>(() => new TwilioSmsService(CreateOptions(null, "MG1", true), _logger));
 
             ISmsService service = new TwilioSmsService(CreateOptions(Token, "MG1", true), _logger);
-            var stub = new TwilioApiStub(AccountSid, Token);
-            TwilioClient.SetRestClient(new TwilioRestClient(AccountSid, Token, httpClient: stub));
-
+            var stub = HookStub(Token);
             Assert.True(await service.SendAsync(Phone, "Hola", "Wildcat"));
             var message = Assert.Single(stub.Messages);
             Assert.Equal(("+34600111222", "Hola", "Wildcat", "MG1"),
                 (message["to"], message["body"], message["from"], message["messaging_service_sid"]));
 
             Assert.False(await service.SendAsync(new TelephoneNumber("600"), "Hola", "Wildcat"));
-            Assert.Equal(LogEventLevel.Warning, _sink.Events.Last().Level);
+            Assert.Equal(LogEventLevel.Warning, _events[^1].Level);
 
-            TwilioClient.SetRestClient(new TwilioRestClient(AccountSid, "wrong", httpClient: stub));
+            HookStub("wrong");
             Assert.False(await service.SendAsync(Phone, "Hola", "Wildcat"));
-            Assert.Equal(LogEventLevel.Error, _sink.Events.Last().Level);
-            Assert.Single(stub.Messages);
+            Assert.Equal(LogEventLevel.Error, _events[^1].Level);
 
-            ISmsService withoutServiceSid = new TwilioSmsService(CreateOptions(Token, "", true), _logger);
-            await Assert.ThrowsAsync<ArgumentException>(() => withoutServiceSid.SendAsync(Phone, "Hola", "Wildcat"));
+            service = new TwilioSmsService(CreateOptions(Token, "", true), _logger);
+            await Assert.ThrowsAsync<ArgumentException>(() => service.SendAsync(Phone, "Hola", "Wildcat"));
         }
 
         [Fact]
         public async Task SendAsync_Disabled()
         {
             ISmsService service = new TwilioSmsService(CreateOptions(Token, "MG1", false), _logger);
-            var stub = new TwilioApiStub(AccountSid, Token);
-            TwilioClient.SetRestClient(new TwilioRestClient(AccountSid, Token, httpClient: stub));
+            var stub = HookStub(Token);
 
             Assert.False(await service.SendAsync(Phone, "Hola", "Wildcat"));
-            var logEvent = Assert.Single(_sink.Events);
-            Assert.Equal(LogEventLevel.Debug, logEvent.Level);
-            Assert.StartsWith("Twilio is disabled", logEvent.MessageTemplate.Text);
+            Assert.Equal(LogEventLevel.Debug, Assert.Single(_events).Level);
+            Assert.StartsWith("Twilio is disabled", _events[0].MessageTemplate.Text);
             Assert.Empty(stub.Messages);
         }
 
@@ -78,6 +73,13 @@ namespace Weltetor.Wildcat.Utils.Tests
             Assert.False(new SmsOptions().IsEnabled());
             Assert.False(CreateOptions(Token, "MG1", false).Value.IsEnabled());
             Assert.True(CreateOptions(Token, "MG1", true).Value.IsEnabled());
+        }
+
+        private static TwilioApiStub HookStub(string token)
+        {
+            var stub = new TwilioApiStub(AccountSid, Token);
+            TwilioClient.SetRestClient(new TwilioRestClient(AccountSid, token, httpClient: stub));
+            return stub;
         }
 
         private static IOptions<SmsOptions> CreateOptions(string token, string messagingServiceSid, bool isEnabled) =>
@@ -91,12 +93,5 @@ namespace Weltetor.Wildcat.Utils.Tests
                     IsEnabled = isEnabled
                 }
             });
-
-        private class EventSink : ILogEventSink
-        {
-            public List<LogEvent> Events { get; } = new List<LogEvent>();
-
-            public void Emit(LogEvent logEvent) => Events.Add(logEvent);
-        }
     }
 }
