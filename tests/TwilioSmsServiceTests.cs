@@ -29,7 +29,7 @@ namespace Weltetor.Wildcat.Utils.Tests
             _logger = new LoggerConfiguration().MinimumLevel.Verbose().WriteTo.Sink(this).CreateLogger();
         }
 
-        public void Emit(LogEvent logEvent) => _events.Add(logEvent);
+        void ILogEventSink.Emit(LogEvent logEvent) => _events.Add(logEvent);
 
         // The settings are checked only until the first TwilioClient.Init: all enabled cases go here
         [Fact]
