@@ -1,5 +1,4 @@
 // A stand-in for Twilio's REST API server: answers the Messages create request in-process, as the server would.
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
@@ -38,13 +37,10 @@ namespace Weltetor.Wildcat.Utils.Stubs
 
             var message = new Dictionary<string, object>
             {
-                ["sid"] = "SM" + Guid.NewGuid().ToString("N"),
                 ["to"] = to,
                 ["body"] = Field(request, "Body"),
                 ["from"] = Field(request, "From"),
-                ["messaging_service_sid"] = Field(request, "MessagingServiceSid"),
-                ["status"] = "accepted",
-                ["error_code"] = null
+                ["messaging_service_sid"] = Field(request, "MessagingServiceSid")
             };
             Messages.Add(message);
             return new Response(HttpStatusCode.Created, JsonConvert.SerializeObject(message));
