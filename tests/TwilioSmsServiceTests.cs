@@ -64,6 +64,7 @@ namespace Weltetor.Wildcat.Utils.Tests
             Assert.False(await service.SendAsync(Phone, "Hola", "Wildcat"));
             Assert.Equal(LogEventLevel.Debug, Assert.Single(_events).Level);
             Assert.StartsWith("Twilio is disabled", _events[0].MessageTemplate.Text);
+            Assert.False(await new TwilioSmsService(Options.Create(new SmsOptions()), _logger).SendAsync(Phone, "Hola", "Wildcat"));
             Assert.Empty(stub.Messages);
         }
 

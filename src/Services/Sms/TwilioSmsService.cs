@@ -21,7 +21,7 @@ namespace Weltetor.Wildcat.Utils.Services.Sms
         public TwilioSmsService(IOptions<SmsOptions> smsOptions, ILogger logger)
         {
             _logger = logger;
-            _twilioOptions = smsOptions?.Value?.Twilio;
+            _twilioOptions = smsOptions?.Value?.Twilio ?? new SmsOptions.TwilioOptions();
             if(!_init && _twilioOptions.IsEnabled)
             {
                 if (string.IsNullOrEmpty(_twilioOptions?.AccountSid) || string.IsNullOrEmpty(_twilioOptions?.Token))
