@@ -10,10 +10,10 @@ namespace Weltetor.Wildcat.Utils
         // https://docs.microsoft.com/en-us/dotnet/api/system.drawing.region.isvisible?view=net-5.0
         public static bool IsPointInsideRegion(Point[] polygon, Point point)
         {
-            GraphicsPath testPath = new GraphicsPath();
+            using GraphicsPath testPath = new GraphicsPath();
             testPath.AddPolygon(polygon);
 
-            Region testRegion = new Region(testPath);
+            using Region testRegion = new Region(testPath);
             return testRegion.IsVisible(point);
         }
     }
